@@ -177,12 +177,13 @@ namespace SoundTrigger
 
 								try
 								{
-									// Playback runs in the background, so errors inside it never
-									// reach the catch below; only an exception from starting the
-									// task does.
+									// Playback runs in the background, so errors inside it are
+									// logged there; the catch below only sees an exception from
+									// starting the task.
 									Task.Run(() =>
 									{
 										BlockAlignReductionStream stream = null;
+										WaveStream pcm = null;
 
 										try
 										{
@@ -206,7 +207,7 @@ namespace SoundTrigger
 
 											if (Path.GetExtension(tmpData.Filename).ToLower() == ".wav")
 											{
-												WaveStream pcm = new WaveFileReader(tmpData.Filename);
+												pcm = new WaveFileReader(tmpData.Filename);
 
 												if (pcm.WaveFormat.Encoding != WaveFormatEncoding.Pcm)
 												{
@@ -223,7 +224,7 @@ namespace SoundTrigger
 
 												// WAV input is made PCM and 16-bit before
 												// WaveChannel32, which expects that format.
-												stream = new BlockAlignReductionStream(new WaveChannel32(pcm));
+												stream = new BlockAlignReductionStream(new WaveChannel32(pcm) { PadWithZeroes = false });
 											}
 
 											DirectSoundOut player = null;
@@ -242,23 +243,31 @@ namespace SoundTrigger
 											using (player)
 											using (var waitSignal = new ManualResetEvent(false))
 											{
-												player.Init(new WaveChannel32(stream));
-												player.Play();
+												player.Init(new WaveChannel32(stream) { PadWithZeroes = false });
 
 												player.PlaybackStopped += (sender, args) =>
 												{
 													waitSignal.Set();
 												};
+												player.Play();
 												// Blocks this worker thread until playback ends, so
 												// the player is not disposed mid-sound.
 												waitSignal.WaitOne();
 											}
+										}
+										catch (Exception e)
+										{
+											this._SettingPanel.Dispatcher.Invoke(() => { this._SettingPanel.LogText.Text += "[ERROR] 再生失敗：" + e.Message + "\n"; });
 										}
 										finally
 										{
 											if (stream != null)
 											{
 												stream.Dispose();
+											}
+											else if (pcm != null)
+											{
+												pcm.Dispose();
 											}
 										}
 									});

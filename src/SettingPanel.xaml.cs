@@ -109,9 +109,9 @@ namespace SoundTrigger
 
 				Process.Start(p);
 			}
-			catch
+			catch (Exception ex)
 			{
-
+				this.LogText.Text += "[ERROR] CSV編集起動失敗：" + ex.Message + "\n";
 			}
 
 		}
@@ -123,8 +123,11 @@ namespace SoundTrigger
 				return;
 			}
 
-			// Assumes a device is selected; with none, SelectedItem is null and the cast throws.
-			Properties.Settings.Default.SoundCard = ((DirectSoundDeviceInfo)this.SoundCard.SelectedItem).Guid.ToString();
+			// With no device selected, the saved device is kept.
+			if (this.SoundCard.SelectedItem != null)
+			{
+				Properties.Settings.Default.SoundCard = ((DirectSoundDeviceInfo)this.SoundCard.SelectedItem).Guid.ToString();
+			}
 			Properties.Settings.Default.CSVFileName = this.CSVFileName.Text;
 			// Clearing the flag makes the next filtering call reload from the new path.
 			Properties.Settings.Default.CSVLoaded = false;
