@@ -25,7 +25,7 @@ namespace SoundTrigger
 		{
 			InitializeComponent();
 
-			YukarinetteLogger.Instance.Info("start. pluginName=SoundPlugin, id=" + Properties.Settings.Default.SoundCard.ToString());
+			YukarinetteLogger.Instance.Info("start. pluginName=SoundPlugin, id=" + Properties.Settings.Default.SoundCard);
 
 			this.CSVFileName.Text = Properties.Settings.Default.CSVFileName;
 			// Forces the filter to reload the CSV the next time it runs.
@@ -46,7 +46,7 @@ namespace SoundTrigger
 				for (int i = 0; i < this.SoundCard.Items.Count; i++)
 				{
 					// Compared as strings because the setting stores the Guid as text.
-					if (((DirectSoundDeviceInfo)this.SoundCard.Items[i]).Guid.ToString() == Properties.Settings.Default.SoundCard.ToString())
+					if (((DirectSoundDeviceInfo)this.SoundCard.Items[i]).Guid.ToString() == Properties.Settings.Default.SoundCard)
 					{
 						this.SoundCard.SelectedIndex = i;
 						break;
